@@ -35,11 +35,12 @@ namespace ttsoap {
       const String Ns = "urn:testtrack-interface";
 
       /// <summary>
-      /// Sets only the default endpoint. Callers can assign Url before the first call to reach
-      /// another server.
+      /// Takes the endpoint from the appSettings key "ttsoap.ttsoapcgi" when it is set, else the
+      /// default. Callers can assign Url before the first call to reach another server.
       /// </summary>
       public ttsoapcgi() {
-         this.Url = "http://192.168.10.2:8080/scripts/ttsoapcgi.exe";
+         String url = System.Configuration.ConfigurationManager.AppSettings["ttsoap.ttsoapcgi"];
+         this.Url = url != null ? url : "http://192.168.10.2:8080/scripts/ttsoapcgi.exe";
       }
 
       /// <summary>
