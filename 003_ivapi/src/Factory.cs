@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Diagnostics;
-using ivapidecl;
 
 namespace ivapi
 {

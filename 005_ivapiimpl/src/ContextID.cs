@@ -137,7 +137,7 @@ namespace ivapiimpl {
         public Process ContextProcess {
             get {
                 if (proc == null) {
-                    throw new IVAPIException(ErrorType.None,"Process is null");
+                    throw new IVAPIException(ErrorType.ET_PROCESSISNULL,"Process is null");
                 }
                 return proc;
             }
@@ -380,7 +380,7 @@ namespace ivapiimpl {
             // Creation failures surface here as an exception; the error code read above is not
             // used.
             if (m_hFileMapping == (IntPtr)0) {
-                throw new IVAPIException(ErrorType.KO, "Cannot open File for mapping");
+                throw new IVAPIException(ErrorType.ET_FILEMAPINGERROR, "Cannot open File for mapping");
             }
             
             //map map in this process

@@ -119,7 +119,7 @@ namespace ivapiimpl
 			}
 			catch (WebException _e_)
 			{
-				throw new IVAPIException(ivapi.ErrorType.WEB_EXCEPTION , "Web Exception" , _e_);
+				throw new IVAPIException(ivapi.ErrorType.ET_NOSERVERAVAILABLE , "Web Exception" , _e_);
 			}
 
 			if (_webResponse_.Headers.GetKey(0).IndexOf("error_code") != -1)
@@ -132,16 +132,16 @@ namespace ivapiimpl
 				}
 				catch (Exception _e_)
 				{
-					throw new IVAPIException(ivapi.ErrorType.USER_PASSWORD_INVALID , "#" + _webResponse_.Headers.Get(0) + " " + _webResponse_.Headers.Get(1) , _e_);
+					throw new IVAPIException(ivapi.ErrorType.ET_USERNOTFOUND , "#" + _webResponse_.Headers.Get(0) + " " + _webResponse_.Headers.Get(1) , _e_);
 				}
 
 				switch (_a_)
 				{
 					case 14:
-						throw new IVAPIException(ivapi.ErrorType.ACCESS_DENIED , "#" + _webResponse_.Headers.Get(0) + " " + _webResponse_.Headers.Get(1));
+						throw new IVAPIException(ivapi.ErrorType.ET_RESPONSEERROR , "#" + _webResponse_.Headers.Get(0) + " " + _webResponse_.Headers.Get(1));
 
 					default:
-						throw new IVAPIException(ivapi.ErrorType.USER_PASSWORD_INVALID , "#" + _webResponse_.Headers.Get(0) + " " + _webResponse_.Headers.Get(1));
+						throw new IVAPIException(ivapi.ErrorType.ET_USERNOTFOUND , "#" + _webResponse_.Headers.Get(0) + " " + _webResponse_.Headers.Get(1));
 				}
 			}
 
@@ -151,12 +151,12 @@ namespace ivapiimpl
 
 			if (_sessionID_.ID == null)
 			{
-				throw new IVAPIException(ivapi.ErrorType.USER_PASSWORD_INVALID , "# null session ID");
+				throw new IVAPIException(ivapi.ErrorType.ET_USERNOTFOUND , "# null session ID");
 			}
 
 			if (_sessionID_.ExID == null)
 			{
-				throw new IVAPIException(ivapi.ErrorType.USER_PASSWORD_INVALID, "# null session ExID");
+				throw new IVAPIException(ivapi.ErrorType.ET_USERNOTFOUND, "# null session ExID");
 			}
 
 			_webResponse_.Close();
@@ -182,7 +182,7 @@ namespace ivapiimpl
 
 			if (! session.Valid())
 			{
-				throw new IVAPIException(ivapi.ErrorType.SESSION_NOT_VALID , "Session not valid");
+				throw new IVAPIException(ivapi.ErrorType.ET_SESSIONNOTVALID , "Session not valid");
 			}
 
 			String comparison = " " + this.StudyId2Id ( session, study );
@@ -257,16 +257,16 @@ namespace ivapiimpl
 					return context;
 				}
 
-				throw new IVAPIException(ivapi.ErrorType.COMMS_FAILURE , "Cannot Open process");
+				throw new IVAPIException(ivapi.ErrorType.ET_CANNOTOPENPROCESS , "Cannot Open process");
 
 			}
 			catch (System.ComponentModel.Win32Exception _e_)
 			{
-				throw new IVAPIException(ivapi.ErrorType.COMMS_FAILURE , "Cannot Open process" , _e_);
+				throw new IVAPIException(ivapi.ErrorType.ET_CANNOTOPENPROCESS , "Cannot Open process" , _e_);
 			}
 			catch (System.InvalidOperationException _e_)
 			{
-				throw new IVAPIException(ivapi.ErrorType.COMMS_FAILURE , "Cannot Open process" , _e_);
+				throw new IVAPIException(ivapi.ErrorType.ET_CANNOTOPENPROCESS , "Cannot Open process" , _e_);
 			}
 		}
 
@@ -278,7 +278,7 @@ namespace ivapiimpl
 			// context
 			if (context.ContextProcess == null)
 			{
-				throw new IVAPIException(ivapi.ErrorType.GENERAL_FAILURE , "Process is null");
+				throw new IVAPIException(ivapi.ErrorType.ET_PROCESSISNULL , "Process is null");
 			}
 
 			context.SwapPanes();
@@ -297,7 +297,7 @@ namespace ivapiimpl
 			// context
 			if (context.ContextProcess == null)
 			{
-				throw new IVAPIException (ivapi.ErrorType.GENERAL_FAILURE , "Process is null");
+				throw new IVAPIException (ivapi.ErrorType.ET_PROCESSISNULL , "Process is null");
 			}
 
 			context.Close(list, asDone);
@@ -319,7 +319,7 @@ namespace ivapiimpl
 				// context
 				if (context.ContextProcess == null)
 				{
-					throw new IVAPIException(ivapi.ErrorType.GENERAL_FAILURE , "Process is null");
+					throw new IVAPIException(ivapi.ErrorType.ET_PROCESSISNULL , "Process is null");
 				}
 				context.Focus();
 			}
@@ -421,17 +421,17 @@ namespace ivapiimpl
 			string _id_	= string.Empty;
 			switch( study_id.Type )
 			{
-				case ivapi.EStudyType.UNIQUE_STUDY_ID:
+				case ivapi.EStudyType.StudyID:
 					_id_ = study_id.ID;
 					break;
-				case ivapi.EStudyType.ACCESSION_NUMBER:
+				case ivapi.EStudyType.AccessionNumber:
 					_id_ = AccessionNumber2StudyId ( session, study_id.ID);
 					break;
 			}
 
 			if (_id_.Length == 0)
 			{
-				throw new IVAPIException(ivapi.ErrorType.NOT_FOUND  , "StudyID not found");
+				throw new IVAPIException(ivapi.ErrorType.ET_STUDY_NOT_FOUND  , "StudyID not found");
 			}
 
 			return _id_;
@@ -448,15 +448,15 @@ namespace ivapiimpl
 
 			switch ( mark )
 			{
-				case  ivapi.EMarkStudyID.SET_DICTATED			: _cmd_ = "markDictated"	; break;
-				case  ivapi.EMarkStudyID.SET_REVIEWED			: _cmd_ = "markReviewed"	; break;
-				case  ivapi.EMarkStudyID.UNSET_DICTATED			: _cmd_ = "unMarkDictated"	; break;
-				case  ivapi.EMarkStudyID.UNSET_REVIEWED			: _cmd_ = "unMarkReviewed"	; break;
+				case  ivapi.EMarkStudyID.ID_MARK_STUDY_AS_DICTATED			: _cmd_ = "markDictated"	; break;
+				case  ivapi.EMarkStudyID.ID_MARK_STUDY_AS_REVIEWED			: _cmd_ = "markReviewed"	; break;
+				case  ivapi.EMarkStudyID.ID_UNMARK_STUDY_AS_DICTATED			: _cmd_ = "unMarkDictated"	; break;
+				case  ivapi.EMarkStudyID.ID_UNMARK_STUDY_AS_REVIEWED			: _cmd_ = "unMarkReviewed"	; break;
 			}
 
 			if ( _cmd_.Length == 0 )
 			{
-				throw new IVAPIException(ivapi.ErrorType.INVALID_ARGUMENT  , "Illegal study mark");
+				throw new IVAPIException(ivapi.ErrorType.ET_ERROR_IN_PARAMETERS  , "Illegal study mark");
 			}
 
 			string _study_ = this.StudyId2Id( session, study );
@@ -471,7 +471,7 @@ namespace ivapiimpl
 		private StudyList ParseStudyList(string sFile)
 		{
 			if (sFile.Length == 0) 
-				throw new IVAPIException(ivapi.ErrorType.EMPTY_RESPONSE  , "'Number of Studies=' not found");
+				throw new IVAPIException(ivapi.ErrorType.ET_PRIORLISTEMPTY  , "'Number of Studies=' not found");
 
 			StudyList _list_ = new StudyList();
 
@@ -480,7 +480,7 @@ namespace ivapiimpl
 			string sKeyName ="Number of Studies=";
 			nChop = sFile.IndexOf(sKeyName);
 			if (nChop == -1) 
-				throw new IVAPIException(ivapi.ErrorType.PARSE_RESPONSE  , "'Number of Studies=' not found");
+				throw new IVAPIException(ivapi.ErrorType.ET_PRIORLISTPARSE  , "'Number of Studies=' not found");
 
 			sFile = sFile.Remove(0,nChop + sKeyName.Length);		// Get rid of the leader
 			nChop = sFile.IndexOf("\r\n");						// Expect number on the same line
@@ -623,7 +623,7 @@ namespace ivapiimpl
 		{
 			if (! session.Valid())
 			{
-				throw new IVAPIException(ivapi.ErrorType.SESSION_NOT_VALID , "Session not valid");
+				throw new IVAPIException(ivapi.ErrorType.ET_SESSIONNOTVALID , "Session not valid");
 			}
 			string _req_ = session.SessionEx();
 
@@ -670,17 +670,17 @@ namespace ivapiimpl
 					}
 					catch (Exception _e_)
 					{
-						throw new IVAPIException(ivapi.ErrorType.USER_PASSWORD_INVALID , "#" + _error_code_ + " " + _error_message_, _e_);
+						throw new IVAPIException(ivapi.ErrorType.ET_USERNOTFOUND , "#" + _error_code_ + " " + _error_message_, _e_);
 					}
 
 					switch (_a_)
 					{
 						case 12:
-							throw new IVAPIException(ivapi.ErrorType.SESSION_NOT_VALID , "#" + _error_code_ + " " + _error_message_);
+							throw new IVAPIException(ivapi.ErrorType.ET_SESSIONNOTVALID , "#" + _error_code_ + " " + _error_message_);
 						case 14:
-							throw new IVAPIException(ivapi.ErrorType.ACCESS_DENIED , "#" + _error_code_ + " " + _error_message_);
+							throw new IVAPIException(ivapi.ErrorType.ET_RESPONSEERROR , "#" + _error_code_ + " " + _error_message_);
 						default:
-							throw new IVAPIException(ivapi.ErrorType.USER_PASSWORD_INVALID , "#" + _error_code_ + " " + _error_message_);
+							throw new IVAPIException(ivapi.ErrorType.ET_USERNOTFOUND , "#" + _error_code_ + " " + _error_message_);
 					}
 				}
 
@@ -689,7 +689,7 @@ namespace ivapiimpl
 			}
 			catch (WebException _e_)
 			{
-				throw new IVAPIException(ivapi.ErrorType.WEB_EXCEPTION , "Web Exception" , _e_);
+				throw new IVAPIException(ivapi.ErrorType.ET_NOSERVERAVAILABLE , "Web Exception" , _e_);
 			}
 		}
 
@@ -788,7 +788,7 @@ namespace ivapiimpl
 				}
 				else
 				{
-					throw new IVAPIException(ivapi.ErrorType.CD_IMPORT_APP_NOT_FOUND , _exec_ + " not found!");				
+					throw new IVAPIException(ivapi.ErrorType.ET_CDIMPORT_NOT_FOUND , _exec_ + " not found!");				
 				}
 			}
 			else
@@ -809,7 +809,7 @@ namespace ivapiimpl
 				}
 				else
 				{
-					throw new IVAPIException(ivapi.ErrorType.CD_IMPORT_APP_NOT_FOUND , _exec_ + " not found!");				
+					throw new IVAPIException(ivapi.ErrorType.ET_CDIMPORT_NOT_FOUND , _exec_ + " not found!");				
 				}
 			}
 
@@ -837,7 +837,7 @@ namespace ivapiimpl
                 }
                 else
                 {
-                    throw new IVAPIException(ivapi.ErrorType.DICOM_IMPORT_APP_NOT_FOUND, _exec_ + " not found!");
+                    throw new IVAPIException(ivapi.ErrorType.ET_DICOM_IMPORT_NOT_FOUND, _exec_ + " not found!");
                 }
             }
             else
@@ -858,7 +858,7 @@ namespace ivapiimpl
                 }
                 else
                 {
-                    throw new IVAPIException(ivapi.ErrorType.DICOM_IMPORT_APP_NOT_FOUND, _exec_ + " not found!");
+                    throw new IVAPIException(ivapi.ErrorType.ET_DICOM_IMPORT_NOT_FOUND, _exec_ + " not found!");
                 }
             }
 
@@ -995,7 +995,7 @@ namespace ivapiimpl
 
 	public IVAPIException()
     {
-		m_eType = ivapi.ErrorType.UNKNOWN;
+		m_eType = ivapi.ErrorType.ET_UNKNOWN;
     }
 	
    public IVAPIException(ivapi.ErrorType errorType, string message)
