@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Threading;
 
 namespace ivapiimpl_cpp
 {
@@ -17,6 +18,53 @@ namespace ivapiimpl_cpp
 
         [DllImport("user32.dll", EntryPoint = "PostThreadMessageW")]
         private static extern int PostThreadMessageW(uint idThread, uint msg, UIntPtr wParam, IntPtr lParam);
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct MSG
+        {
+            public IntPtr hwnd;
+            public uint message;
+            public IntPtr wParam;
+            public IntPtr lParam;
+            public uint time;
+            public int x;
+            public int y;
+        }
+
+        [DllImport("user32.dll", EntryPoint = "GetMessageW")]
+        private static extern int GetMessageW(out MSG lpMsg, IntPtr hWnd, uint wMsgFilterMin, uint wMsgFilterMax);
+
+        [DllImport("user32.dll", EntryPoint = "PeekMessageW")]
+        private static extern int PeekMessageW(out MSG lpMsg, IntPtr hWnd, uint wMsgFilterMin, uint wMsgFilterMax, uint wRemoveMsg);
+
+        [DllImport("kernel32.dll")]
+        private static extern uint GetCurrentThreadId();
+
+        /// <summary>
+        /// Starts the listener thread and returns once its message queue exists and its thread id
+        /// stands at ThreadIdOffset of m_ListenerThread. The thread hands each message's wParam and
+        /// lParam to OnViewerMessage until WM_QUIT.
+        /// </summary>
+        public unsafe CViewerListener()
+        {
+            m_ListenerThread = (CWinThread*)Marshal.AllocHGlobal(sizeof(CWinThread));
+            *m_ListenerThread = new CWinThread();
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Thread thread = new Thread(() =>
+            {
+                MSG msg;
+                PeekMessageW(out msg, IntPtr.Zero, 0, 0, 0);
+                m_ListenerThread->m_nThreadID = (int)GetCurrentThreadId();
+                ready.Set();
+                while (GetMessageW(out msg, IntPtr.Zero, 0, 0) > 0)
+                {
+                    OnViewerMessage(msg.wParam, msg.lParam);
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
+            ready.WaitOne();
+        }
 
         private unsafe void StopListener()
         {
