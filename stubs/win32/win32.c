@@ -70,8 +70,8 @@ static int receive(MSG *msg, int flags)
     struct datagram d;
     int s = queue();
     if (s < 0) return -1;
-    ssize_t n;
-    while ((n = recv(s, &d, sizeof d, flags)) < 0 && errno == EINTR) {}
+    /* A signal that interrupts the wait (Mono's, to stop the thread at shutdown) is an error. */
+    ssize_t n = recv(s, &d, sizeof d, flags);
     if (n != sizeof d) return (flags & MSG_DONTWAIT) && n < 0 && errno == EAGAIN ? 0 : -1;
     memset(msg, 0, sizeof *msg);
     msg->message = d.message;
