@@ -10,12 +10,14 @@ public class ViewerServerTests
 {
     readonly ViewerServer server;
     readonly ISelvatiaViewerAPI api;
+    readonly string address;
 
     public ViewerServerTests()
     {
         int port = TtsoapTests.FreePort();
         server = new ViewerServer(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "viewerseed.ini"));
-        api = IvapiTests.Create("127.0.0.1:" + port, "Miv2Lib.exe");
+        address = "127.0.0.1:" + port;
+        api = IvapiTests.Create(address, "Miv2Lib.exe");
     }
 
     /// <summary>A session that the server did not hand out.</summary>
@@ -44,6 +46,9 @@ public class ViewerServerTests
         Assert.True(session.Valid());
         Assert.Equal(";jsessionid=" + session.ID + "?exid=" + session.ExID + "&", session.SessionEx());
         api.Logout(session);
+        ISelvatiaViewerAPI moved = IvapiTests.Create("127.0.0.1:" + TtsoapTests.FreePort(), "Miv2Lib.exe");
+        moved.change_server_ip(address);
+        Assert.True(moved.Login("drsmith", "secret", "NORTH").Valid());
     }
 
     [Fact]
