@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using ivapi;
@@ -77,13 +78,20 @@ public class ViewerServerTests
         Assert.Equal(ErrorType.ET_ERROR_IN_PARAMETERS, Error(() => api.MarkStudy(session, Study("1002"), (EMarkStudyID)9)));
     }
 
-    // Login and WebResponse leave the response open when they throw, and Mono keeps two connections
-    // a server: so each of these tests makes at most two such failing requests.
+    // Mono keeps two connections a server: the failed requests must release theirs.
     [Fact]
     public void LoginErrorsCarryTheirType()
     {
         Assert.Equal(ErrorType.ET_USERNOTFOUND, Error(() => api.Login("drsmith", "wrong", "NORTH")));
         Assert.Equal(ErrorType.ET_RESPONSEERROR, Error(() => api.Login("drsmith", "secret", "SOUTH")));
+        var stranger = new OtherSession { ID = "abc", ExID = "def" };
+        IIVAPIException e = Assert.ThrowsAny<IIVAPIException>(() => api.GetPriorList(stranger, Study("1001")));
+        Assert.Equal(ErrorType.ET_SESSIONNOTVALID, e.Type);
+        Assert.StartsWith("#12 ", e.Message);
+        Assert.Equal(ErrorType.ET_SESSIONNOTVALID, Error(() => api.MarkStudy(stranger, Study("1002"), EMarkStudyID.ID_MARK_STUDY_AS_DICTATED)));
+        var watch = Stopwatch.StartNew();
+        Assert.Equal(2, api.GetPriorList(api.Login("drsmith", "secret", "NORTH"), Study("1001")).Count);
+        Assert.True(watch.ElapsedMilliseconds < 4000);
         ISelvatiaViewerAPI nowhere = IvapiTests.Create("127.0.0.1:" + TtsoapTests.FreePort(), "Miv2Lib.exe");
         Assert.Equal(ErrorType.ET_NOSERVERAVAILABLE, Error(() => nowhere.Login("drsmith", "secret", "NORTH")));
     }
@@ -94,9 +102,5 @@ public class ViewerServerTests
         var invalid = new OtherSession { ID = "", ExID = "" };
         Assert.Equal("Session not valid", Assert.ThrowsAny<IIVAPIException>(() => api.GetPriorList(invalid, Study("1001"))).Message);
         Assert.Equal(ErrorType.ET_PRIORLISTEMPTY, Error(() => api.GetPriorList(api.Login("drsmith", "secret", "NORTH"), Study("1003"))));
-        var stranger = new OtherSession { ID = "abc", ExID = "def" };
-        IIVAPIException e = Assert.ThrowsAny<IIVAPIException>(() => api.GetPriorList(stranger, Study("1001")));
-        Assert.Equal(ErrorType.ET_SESSIONNOTVALID, e.Type);
-        Assert.StartsWith("#12 ", e.Message);
     }
 }

@@ -116,6 +116,7 @@ namespace ivapiimpl
 					_cgi_, true);
 
 				_webResponse_ = (HttpWebResponse)_webRaquest_.GetResponse();
+				_webResponse_.Close();
 			}
 			catch (WebException _e_)
 			{
@@ -159,7 +160,6 @@ namespace ivapiimpl
 				throw new IVAPIException(ivapi.ErrorType.ET_USERNOTFOUND, "# null session ExID");
 			}
 
-			_webResponse_.Close();
 			_client_ = null;
 
 			return _sessionID_;
@@ -663,6 +663,7 @@ namespace ivapiimpl
 
 				if (_error_code_!=null)
 				{
+					_webResponse_.Close();
 					int _a_ = 0;
 					try
 					{
