@@ -174,12 +174,15 @@ public class ViewerTests : IDisposable
     public void DisposingAContextEndsItsListenerThread()
     {
         var context = (ContextID)Open(api);
-        context.Close(null, true);
-        WaitFor(() => Seen("close 0"));
         int listener = (int)context.GetThreadId();
         Assert.True(Win32API.PostThreadMessage(listener, 0, 0, 0));
         context.Dispose();
         WaitFor(() => !Win32API.PostThreadMessage(listener, 0, 0, 0));
+        // Nor does the idle loop ask its viewer to register any more; the viewer answers in order.
+        Application.RaiseIdle(EventArgs.Empty);
+        context.Focus();
+        WaitFor(() => Logged("focus"));
+        Assert.False(Logged("register client"));
     }
 
     [Fact]

@@ -34,6 +34,7 @@ namespace ivapiimpl {
         public ManualResetEvent m_mre = new ManualResetEvent(false);
         private Process proc;
         private bool m_Registered;
+        private int m_MappedFiles;
 
 
         
@@ -122,7 +123,7 @@ namespace ivapiimpl {
             {
                 if (_OnStarted != null)
                 {
-                    _OnStarted(this);
+                    _OnStarted?.Invoke(this);
                 }
             }
         }
@@ -243,19 +244,19 @@ namespace ivapiimpl {
                     case (int)ESelvatiaViewerAPI.IVM_NOTIFYCLOSE:
                         if (_OnClose != null)
                         {
-                            _OnClose(this, (IntPtr)integer_param);
+                            _OnClose?.Invoke(this, (IntPtr)integer_param);
                         }
                         break;
                     case (int)ESelvatiaViewerAPI.IVM_NOTIFYFOCUS:
                         if (_OnFocus != null)
                         {
-                            _OnFocus(this, (IntPtr)integer_param);
+                            _OnFocus?.Invoke(this, (IntPtr)integer_param);
                         }
                         break;
                     case (int)ESelvatiaViewerAPI.IVM_REGISTERCLIENT:
                         if (_OnRegistered != null)
                         {
-                            _OnRegistered(this);
+                            _OnRegistered?.Invoke(this);
                         }
                         break;
 
@@ -264,7 +265,7 @@ namespace ivapiimpl {
                 // not the split values.
                 if (_OnMessage != null)
                 {
-                    _OnMessage(this, WParam);
+                    _OnMessage?.Invoke(this, WParam);
                 }
             }
             else
@@ -309,20 +310,20 @@ namespace ivapiimpl {
                         case (int)ESelvatiaViewerAPI.IVM_NOTIFYCLOSE:
                             if (_OnClose != null)
                             {
-                                _OnClose(this, (IntPtr)integer_param);
+                                _OnClose?.Invoke(this, (IntPtr)integer_param);
                             }
                             break;
                         case (int)ESelvatiaViewerAPI.IVM_NOTIFYFOCUS:
                             if (_OnFocus != null)
                             {
-                                _OnFocus(this, (IntPtr)integer_param);
+                                _OnFocus?.Invoke(this, (IntPtr)integer_param);
                             }
                             break;
                         case (int)ESelvatiaViewerAPI.IVM_REGISTERCLIENT:
                             {
                                 if (_OnRegistered != null)
                                 {
-                                    _OnRegistered(this);
+                                    _OnRegistered?.Invoke(this);
                                 }
                             }
                             break;
@@ -331,7 +332,7 @@ namespace ivapiimpl {
                     }
                     if (_OnMessage != null)
                     {
-                        _OnMessage(this, m.WParam);
+                        _OnMessage?.Invoke(this, m.WParam);
                     }
                 }
 
@@ -339,6 +340,17 @@ namespace ivapiimpl {
             // Returns false even after raising events, so the message still goes on to normal
             // dispatch.
             return false; //The message was not processed.
+        }
+
+        protected override void Dispose(bool p)
+        {
+            // The filter and the idle handler hold this context and post to its viewer until they are removed.
+            if (p)
+            {
+                Application.RemoveMessageFilter(this);
+                Application.Idle -= Application_Idle;
+            }
+            base.Dispose(p);
         }
 
         private void ContextID_OnRegistered(IContextID context)
@@ -367,14 +379,15 @@ namespace ivapiimpl {
         //-------------------------------------------------------------------------
         //------ [SendMappedFile] -------------------------------------------------
         //
-        // create a named file mapping [name contains the process ID of the context process] holding the command data
+        // create a named file mapping [name contains the process ID of the context process and the number of the send, as the
+        // viewer may still hold the mapping of an earlier send, which would be reused at its size] holding the command data
         // and post its handle, duplicated into the viewer process, to the viewer main thread
         //
         public unsafe void SendMappedFile(string FileText, ESelvatiaViewerAPI MessageID) {
 
             //create filemapping 
             
-            m_hFileMapping = Win32API.CreateFileMappingW(-1, (IntPtr)0, 4/*PAGE_READWRITE*/, 0, FileText.Length + 1, "StudyList"+ContextProcess.Id.ToString());
+            m_hFileMapping = Win32API.CreateFileMappingW(-1, (IntPtr)0, 4/*PAGE_READWRITE*/, 0, FileText.Length + 1, "StudyList"+ContextProcess.Id.ToString()+"_"+(++m_MappedFiles));
             Marshal.GetLastWin32Error();
             
             // Creation failures surface here as an exception; the error code read above is not

@@ -410,7 +410,7 @@ namespace ivapiimpl
 
 		private string AccessionNumber2StudyId( ivapi.ISessionID session , string accession_number )
 		{
-			HttpWebResponse webRespone = WebResponse ( session, "process_command", "action=An2Id&an=" + accession_number, "POST");
+			HttpWebResponse webRespone = WebResponse ( session, "process_command", "action=An2Id&an=" + Uri.EscapeDataString(accession_number), "POST");
 			String study_id = Webresponse2String( webRespone );
 			webRespone.Close();
 			return study_id;
@@ -496,7 +496,7 @@ namespace ivapiimpl
 				nChop = sFile.IndexOf("]\r\n");				// Beyond section marker on next line
 				sFile = sFile.Remove(0, nChop+3);
 
-				while (sFile.Length != 0 && sFile.Substring(0, 6) != "[STUDY")	// Next section ? or end of input
+				while (sFile.Trim().Length != 0 && !sFile.StartsWith("[STUDY"))	// Next section ? or end of input (blanks left over end it too)
 				{
 					ivapi.Param _param_ = ReadParam( ref sFile );
 					_info_.Add( _param_ );
@@ -565,7 +565,7 @@ namespace ivapiimpl
 			m_Viewers.Remove ( context );
 			if ( this.m_OnContextClose != null )
 			{
-				this.m_OnContextClose ( context, cmd );
+				this.m_OnContextClose?.Invoke ( context, cmd );
 			}
 		}
 
@@ -573,7 +573,7 @@ namespace ivapiimpl
 		{
 			if ( ( this.m_Viewers.Contains ( context) ) && ( this.m_OnFocus != null ) )
 			{
-				this.m_OnFocus ( context, cmd );
+				this.m_OnFocus?.Invoke ( context, cmd );
 			}
 		}
 
@@ -581,7 +581,7 @@ namespace ivapiimpl
 		{
 			if ( this.m_OnRegistered != null )
 			{
-				this.m_OnRegistered ( context );
+				this.m_OnRegistered?.Invoke ( context );
 			}	
 		}
 	
@@ -589,7 +589,7 @@ namespace ivapiimpl
 		{
 			if ( this.m_OnStarted != null )
 			{
-				this.m_OnStarted ( context );
+				this.m_OnStarted?.Invoke ( context );
 			}
 		}
 
@@ -597,7 +597,7 @@ namespace ivapiimpl
 		{
 			if ( this.m_OnMessage != null )
 			{
-				this.m_OnMessage ( context, WParam );
+				this.m_OnMessage?.Invoke ( context, WParam );
 			}
 		}
 
