@@ -38,9 +38,9 @@ namespace ivapi
 					if (t.FullName == "ivapiimpl.SelvatiaViewerAPI")
 						break;
 				}
-				// The loop leaves i at types.Length - 1 when no match is found, so this check
-				// never fires and the last type is used instead.
-				if (i >= types.Length)
+				// The loop leaves i at types.Length - 1 when no match is found (-1 for no types),
+				// so the type found is checked by name.
+				if (i < 0 || types[i].FullName != "ivapiimpl.SelvatiaViewerAPI")
 					return null;
 				System.Type type = types[i];
 				// The implementation type needs a constructor taking (string server, string
