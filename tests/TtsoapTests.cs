@@ -43,8 +43,9 @@ public class TtsoapTests
         string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         Directory.CreateDirectory(dir);
         File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "reporterror.exe"), Path.Combine(dir, "reporterror.exe"));
+        string url = StartServer();
         File.WriteAllText(Path.Combine(dir, "reporterror.exe.config"), "<configuration><appSettings><add key=\"ttsoap.ttsoapcgi\" value=\""
-            + StartServer() + "\"/></appSettings></configuration>");
+            + url + "\"/></appSettings></configuration>");
         var p = Process.Start(new ProcessStartInfo("mono", "reporterror.exe") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true });
         string output = p.StandardOutput.ReadToEnd();
         p.WaitForExit();
@@ -52,6 +53,9 @@ public class TtsoapTests
         Assert.Contains("getDefect returned Crash when saving a report", output);
         Assert.Contains("getDatabaseList returns 2 databases", output);
         Assert.Contains("url for getDatabaseList: http://127.0.0.1:", output);
+        // The session is logged off after the fetch.
+        long cookie = long.Parse(System.Text.RegularExpressions.Regex.Match(output, "DatabaseLogon returned ([0-9]+)").Groups[1].Value);
+        Assert.Throws<SoapException>(() => new ttsoapcgi { Url = url }.getTableList(cookie));
     }
 
     [Fact]

@@ -2,21 +2,27 @@ using System;
 using S = ttsoap;
 
 /// <summary>
-/// Logs on, fetches one defect, then lists databases, printing the proxy's user agent and endpoint
-/// before each call.
+/// Logs on, fetches one defect, logs off, then lists databases, printing the proxy's user agent
+/// and endpoint before each call.
 /// </summary>
 class ReportError {
    public static void Main(String[] args) {
       S.ttsoapcgi s = new S.ttsoapcgi();
       t(s, "DatabaseLogon");
-      // Only the logon and the defect fetch are guarded. SoapException has to be caught before
-      // Exception, because Exception would otherwise catch it.
+      // Only the logon, the defect fetch and the logoff (which follows the fetch even when it
+      // fails) are guarded. SoapException has to be caught before Exception, because Exception
+      // would otherwise catch it.
       try {
 	      long cookie = s.DatabaseLogon("PEAK","jdoe","<password>");
 	      Console.WriteLine("DatabaseLogon returned {0}", cookie);
-	      t(s, "getDefect");
-	      S.CDefect d = s.getDefect(cookie, 72483, null, false);
-	      Console.WriteLine("getDefect returned {0}", d.szSummary);
+	      try {
+		      t(s, "getDefect");
+		      S.CDefect d = s.getDefect(cookie, 72483, null, false);
+		      Console.WriteLine("getDefect returned {0}", d.szSummary);
+	      } finally {
+		      t(s, "DatabaseLogoff");
+		      s.DatabaseLogoff(cookie);
+	      }
       } catch(System.Web.Services.Protocols.SoapException e) {
 	      Console.WriteLine("oops, soapexception: vvvv\n{0}\n^^^^", e.Message); 
       } catch(System.Exception e) {
