@@ -10,7 +10,7 @@ version="$root/programs/Selvatia.3/Miv/3.1"
 mkdir -p "$version" "$root/data/Selvatia.3/Miv"
 ln -s Miv "$root/programs/Selvatia.3/MIV"
 make -s -C stubs OUT="$version"
-cp 005_ivapiimpl/bin/Debug/net48/ivapiimpl*.dll "$version"
+cp ivapiimpl/bin/Debug/net48/ivapiimpl*.dll "$version"
 printf '[SERVER 127.0.0.1:8090]\r\nMIV=3.1\r\n' > "$root/data/Selvatia.3/Miv/version.ini"
 mono stubs/viewerserver/bin/Debug/net48/viewerserver.exe 8090 &
 server=$!

@@ -8,7 +8,7 @@
 #include <stdlib.h>
 #include <string.h>
 
-/* The viewer protocol: ESelvatiaViewerAPI and IVMessage in 005_ivapiimpl. */
+/* The viewer protocol: ESelvatiaViewerAPI and IVMessage in ivapiimpl. */
 enum { IVM_NOTIFYCLOSE = 1, IVM_NOTIFYFOCUS, IVM_REGISTERCLIENT, IVM_FOCUS, IVM_DONE, IVM_CLOSEVIEWER, IVM_SWAPPANES, DISPLAY_ON_RIGHT, DISPLAY_IN_FOCUS };
 #define IM_EDCONTROL 0x8001
 
