@@ -8,7 +8,7 @@ using S = ttsoap;
 class ReportError {
    public static void Main(String[] args) {
       S.ttsoapcgi s = new S.ttsoapcgi();
-      t(s, "DatabaseLogon");
+      PrintEndpoint(s, "DatabaseLogon");
       // Only the logon, the defect fetch and the logoff (which follows the fetch even when it
       // fails) are guarded. SoapException has to be caught before Exception, because Exception
       // would otherwise catch it.
@@ -16,11 +16,11 @@ class ReportError {
 	      long cookie = s.DatabaseLogon("PEAK","jdoe","<password>");
 	      Console.WriteLine("DatabaseLogon returned {0}", cookie);
 	      try {
-		      t(s, "getDefect");
+		      PrintEndpoint(s, "getDefect");
 		      S.CDefect d = s.getDefect(cookie, 72483, null, false);
 		      Console.WriteLine("getDefect returned {0}", d.szSummary);
 	      } finally {
-		      t(s, "DatabaseLogoff");
+		      PrintEndpoint(s, "DatabaseLogoff");
 		      s.DatabaseLogoff(cookie);
 	      }
       } catch(System.Web.Services.Protocols.SoapException e) {
@@ -30,12 +30,12 @@ class ReportError {
       }
       // This runs even after a failed logon, since it takes no cookie. A failure here is not
       // caught.
-      t(s, "getDatabaseList");
+      PrintEndpoint(s, "getDatabaseList");
       S.CDatabase[] dbs = s.getDatabaseList();
       Console.WriteLine("getDatabaseList returns {0} databases", dbs.Length);
    }
-   public static void t(S.ttsoapcgi s, String meth) {
-       Console.WriteLine("userAgent for " + meth + ": {0}", s.UserAgent);
-       Console.WriteLine("url for " + meth + ": {0}", s.Url);
+   public static void PrintEndpoint(S.ttsoapcgi s, String method) {
+       Console.WriteLine("userAgent for " + method + ": {0}", s.UserAgent);
+       Console.WriteLine("url for " + method + ": {0}", s.Url);
    }
 }
