@@ -107,7 +107,7 @@ namespace ttserver {
          return u => u.firstName == firstName && u.lastName == lastName;
       }
 
-      // T2: databases and sessions
+      // databases and sessions
       public CDatabase[] getDatabaseList() {
          return seed.databases.Select(d => new CDatabase { name = d.name }).ToArray();
       }
@@ -124,7 +124,7 @@ namespace ttserver {
          return 0;
       }
 
-      // T3: tables, columns, filters, record lists
+      // tables, columns, filters, record lists
       public CDatabaseTable[] getTableList(long cookie) {
          return Db(cookie).tables.Keys.Select(t => new CDatabaseTable { name = t }).ToArray();
       }
@@ -148,7 +148,7 @@ namespace ttserver {
          return Convert.ToString(Found(record.GetType().GetField(column), "Column " + column).GetValue(record));
       }
 
-      // T4: dropdown fields
+      // dropdown fields
       Dropdown FindDropdown(long cookie, String tablename, String fieldname) {
          Table(cookie, tablename);
          return Found((Db(cookie).dropdowns ?? new Dropdown[0]).FirstOrDefault(d => d.table == tablename && d.field == fieldname), "Field " + fieldname);
@@ -166,7 +166,7 @@ namespace ttserver {
          return 0;
       }
 
-      // T5: test configurations
+      // test configurations
       public CSystem getTestConfig(long cookie, String name) { return Find<CSystem>(cookie, "TestConfig", c => c.name == name, "Test configuration " + name); }
       public int addTestConfig(long cookie, CSystem pTestConfig) { return Add(cookie, "TestConfig", pTestConfig); }
       public CSystem editTestConfig(long cookie, String name) { return Edit<CSystem>(cookie, "TestConfig", c => c.name == name, "Test configuration " + name); }
@@ -174,7 +174,7 @@ namespace ttserver {
       public int deleteTestConfig(long cookie, String name) { return Delete<CSystem>(cookie, "TestConfig", c => c.name == name, "Test configuration " + name); }
       public int cancelSaveTestConfig(long cookie, long recordID) { return CancelSave(cookie, recordID); }
 
-      // T6: definitions
+      // definitions
       public CDefectEventDefinition[] getDefectEventDefinitionList(long cookie) {
          return (Db(cookie).events ?? new String[0]).Select(e => new CDefectEventDefinition { name = e }).ToArray();
       }
@@ -182,7 +182,7 @@ namespace ttserver {
          return Db(cookie).customFields ?? new CField[0];
       }
 
-      // T7: defects, by number or summary; attachment content only when asked for
+      // defects, by number or summary; attachment content only when asked for
       Func<CDefect, bool> DefectMatch(long defectNumber, String summary) {
          return d => d.defectNumber == defectNumber || (summary != null && d.szSummary == summary);
       }
@@ -209,7 +209,7 @@ namespace ttserver {
             .FirstOrDefault(a => a.archiveName == pszArchiveName), "Attachment " + pszArchiveName);
       }
 
-      // T8: tasks, by summary
+      // tasks, by summary
       public CTask getTask(long cookie, String summary) { return Find<CTask>(cookie, "Task", t => t.summary == summary, "Task " + summary); }
       public int addTask(long cookie, CTask pTask) { return Add(cookie, "Task", pTask); }
       public CTask editTask(long cookie, String summary) { return Edit<CTask>(cookie, "Task", t => t.summary == summary, "Task " + summary); }
@@ -217,7 +217,7 @@ namespace ttserver {
       public int deleteTask(long cookie, String summary) { return Delete<CTask>(cookie, "Task", t => t.summary == summary, "Task " + summary); }
       public int cancelSaveTask(long cookie, long recordID) { return CancelSave(cookie, recordID); }
 
-      // T9 and T10: users and customers, by first and last name, and their global accounts
+      // users and customers, by first and last name, and their global accounts
       int SavePerson(long cookie, String table, String firstName, String lastName, CUser person) {
          person.recordid = Find(cookie, table, Named(firstName, lastName), firstName + " " + lastName).recordid;
          return Save(cookie, table, person);
