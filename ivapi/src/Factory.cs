@@ -46,15 +46,13 @@ namespace ivapi
 				// The implementation type needs a constructor taking (string server, string
 				// executable) in this order.
 				object[] args = {server, m_ViewerExecutable};
-				ISelvatiaViewerAPI selvatia_viewer_api = (ISelvatiaViewerAPI) Activator.CreateInstance(type, args);
-				return selvatia_viewer_api;
+				return (ISelvatiaViewerAPI) Activator.CreateInstance(type, args);
 			}
 			catch(ReflectionTypeLoadException e) {
 				StringBuilder sb = new StringBuilder();
 				foreach (Exception exSub in e.LoaderExceptions) {
 					sb.AppendLine(exSub.Message);
-					if (exSub is FileNotFoundException) {
-						FileNotFoundException exFileNotFound = exSub as FileNotFoundException;
+					if (exSub is FileNotFoundException exFileNotFound) {
 						if (!String.IsNullOrEmpty(exFileNotFound.FusionLog)) {
 							sb.AppendLine("Fusion Log:");
 							sb.AppendLine(exFileNotFound.FusionLog);
@@ -62,9 +60,8 @@ namespace ivapi
 					}
 					sb.AppendLine();
 				}
-				string errorMessage = sb.ToString();
 				Trace.Write("Exception in CreateSelvatiaViewerAPI(): ");
-				Trace.Write(errorMessage);
+				Trace.Write(sb.ToString());
 				Trace.Write("\n");
 			}
 			catch (Exception x)
@@ -97,27 +94,26 @@ namespace ivapi
 		/// Determines the path of the version.ini file depending on the OS.
 		/// </summary>
 		public static string GetVersionIniPath() {
-			string verIniPath;
+			string baseFolder;
 			// Major version 6 and above keep version.ini under local app data; older systems keep
 			// it under Program Files.
 			if (Environment.OSVersion.Version.Major >= 6)
 			{
-				verIniPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+				baseFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 			}
 			else
 			{
-				verIniPath = Factory.ProgramFilesDir();
+				baseFolder = Factory.ProgramFilesDir();
 			}
 
-			string ivdir = verIniPath + "\\Selvatia.3\\Miv";
-			string inifile = ivdir + "\\version.ini";
-			return inifile;
+			string ivdir = baseFolder + "\\Selvatia.3\\Miv";
+			return ivdir + "\\version.ini";
 		}
 		// -----------------------------------------------------------------------
 
 		protected static void FindViewerVersion(string server, string executable)
 		{
-			m_APIDll		 = "ivapiimpl" + ".dll";
+			m_APIDll		 = "ivapiimpl.dll";
 			// A non-empty executable skips the ini lookup entirely, leaving m_APIDll as the bare
 			// file name. A null executable throws here.
 			if(executable.Length > 0)
@@ -171,18 +167,18 @@ namespace ivapi
 						if(subdir.Length > 0)
 						{
 							string exedir  = ivdir + "\\" + subdir;
-							string exedll  = exedir + "\\Miv2Lib.exe";
+							string exefile = exedir + "\\Miv2Lib.exe";
 							// Each file is used only if present; otherwise the defaults set above
 							// stay.
-							if (File.Exists(exedll))
+							if (File.Exists(exefile))
 							{
-								m_ViewerExecutable = exedll;
+								m_ViewerExecutable = exefile;
 							}
 
-							string dlldll  = exedir + "\\ivapiimpl.dll";
-							if (File.Exists(dlldll))
+							string dllfile = exedir + "\\ivapiimpl.dll";
+							if (File.Exists(dllfile))
 							{
-								m_APIDll = dlldll;
+								m_APIDll = dllfile;
 							}
 						}
 					}
@@ -190,7 +186,7 @@ namespace ivapi
 			}
 			catch(Exception)
 			{
-				m_APIDll = "ivapiimpl" + ".dll";
+				m_APIDll = "ivapiimpl.dll";
 				m_ViewerExecutable = "Miv2Lib.exe";
 			}
 			finally

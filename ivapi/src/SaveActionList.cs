@@ -64,7 +64,7 @@ namespace ivapi
 			clear();
 			for(int i=0; i < SaveActionList.OPTIONS_COUNT; ++i)
 			{
-				m_SaveActions[i].Value = (((flags&(1<<i))==0) ? false : true);
+				m_SaveActions[i].Value = (flags & (1 << i)) != 0;
 			}
 		}
 		public static int TotalLength

@@ -233,8 +233,8 @@ namespace ivapiimpl {
             // The viewer packs two values into WParam: the message id in the low 16 bits and an
             // integer parameter in the high 16 bits. For example, 196613 gives msgid 5 and
             // integer_param 3.
-            msgid = iWParam % (int)(65536L);
-            integer_param = iWParam / (int)(65536L);
+            msgid = iWParam % 65536;
+            integer_param = iWParam / 65536;
             // Once the viewer is started, messages are dispatched as events instead of updating
             // the started and closed state.
             if (IsStarted())
@@ -303,8 +303,8 @@ namespace ivapiimpl {
                 if(m_ViewerMainThreadId == m.LParam.ToInt32())
                 {
                     int iWParam = m.WParam.ToInt32();
-                    int msgid = iWParam % (int)(65536L);
-                    int integer_param = iWParam / (int)(65536L);
+                    int msgid = iWParam % 65536;
+                    int integer_param = iWParam / 65536;
                     switch (msgid)
                     {
                         case (int)ESelvatiaViewerAPI.IVM_NOTIFYCLOSE:
@@ -342,15 +342,15 @@ namespace ivapiimpl {
             return false; //The message was not processed.
         }
 
-        protected override void Dispose(bool p)
+        protected override void Dispose(bool disposing)
         {
             // The filter and the idle handler hold this context and post to its viewer until they are removed.
-            if (p)
+            if (disposing)
             {
                 Application.RemoveMessageFilter(this);
                 Application.Idle -= Application_Idle;
             }
-            base.Dispose(p);
+            base.Dispose(disposing);
         }
 
         private void ContextID_OnRegistered(IContextID context)
@@ -366,11 +366,11 @@ namespace ivapiimpl {
         }
 
         public void Close(SaveActionList list, bool asDone) {
-            int bDone = asDone ? (int)ESelvatiaViewerAPI.IVM_DONE : (int)ESelvatiaViewerAPI.IVM_CLOSEVIEWER;
+            int command = asDone ? (int)ESelvatiaViewerAPI.IVM_DONE : (int)ESelvatiaViewerAPI.IVM_CLOSEVIEWER;
             // With asDone, the save flags are sent as 0 and list is never read, so list may be
             // null in that case.
             int flags = asDone ? 0 : list.ToFlags();
-            Win32API.PostThreadMessage(m_ViewerMainThreadId, (int) IVMessage.IM_EDCONTROL, bDone, flags);
+            Win32API.PostThreadMessage(m_ViewerMainThreadId, (int) IVMessage.IM_EDCONTROL, command, flags);
         }
 
         public void SwapPanes() {
@@ -399,7 +399,7 @@ namespace ivapiimpl {
             //map map in this process
             m_pViewOfFile = Win32API.MapViewOfFile(m_hFileMapping, 983071 /*FILE_MAP_ALL_ACCESS*/, 0, 0, 0);
             //write filename as string in filemapping
-            byte* p = (byte*)((IntPtr)m_pViewOfFile).ToPointer();
+            byte* p = (byte*)m_pViewOfFile.ToPointer();
             
             char[] str = FileText.ToCharArray();
             
@@ -412,10 +412,10 @@ namespace ivapiimpl {
             // Zero terminator written into the extra byte reserved at creation.
             p[i] = 0;
             
-            // an handle on Viewer process is needed
-            IntPtr hProcess = new IntPtr(0);
+            // a handle valid in the Viewer process is needed
+            IntPtr hTargetHandle = new IntPtr(0);
             // Duplicate handle on filemapping object within viewer process
-            Win32API.DuplicateHandle(Process.GetCurrentProcess().Handle, m_hFileMapping, this.ContextProcess.Handle, ref hProcess, 983071, false, 0);
+            Win32API.DuplicateHandle(Process.GetCurrentProcess().Handle, m_hFileMapping, this.ContextProcess.Handle, ref hTargetHandle, 983071, false, 0);
             
             //unmap file from this process
             if (m_pViewOfFile != (IntPtr)0) {
@@ -431,7 +431,7 @@ namespace ivapiimpl {
 
             // The handle value valid inside the viewer process travels as LParam, with the command
             // id as WParam.
-            Win32API.PostThreadMessage(m_ViewerMainThreadId, (int)IVMessage.IM_EDCONTROL, (int)MessageID, hProcess.ToInt32());
+            Win32API.PostThreadMessage(m_ViewerMainThreadId, (int)IVMessage.IM_EDCONTROL, (int)MessageID, hTargetHandle.ToInt32());
         }        
     }
     

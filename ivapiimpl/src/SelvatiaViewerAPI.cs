@@ -108,14 +108,14 @@ namespace ivapiimpl
 			NameValueCollection _headers_ = new NameValueCollection();
 
 			HttpBaseClass _client_ = new HttpBaseClass("", "", "" , 443, "");
-			HttpWebRequest _webRaquest_ = null;
+			HttpWebRequest _webRequest_ = null;
 			HttpWebResponse _webResponse_ = null;
 			try
 			{
-				_webRaquest_ = _client_.CreateWebRequest(_url_, _headers_,
+				_webRequest_ = _client_.CreateWebRequest(_url_, _headers_,
 					_cgi_, true);
 
-				_webResponse_ = (HttpWebResponse)_webRaquest_.GetResponse();
+				_webResponse_ = (HttpWebResponse)_webRequest_.GetResponse();
 				_webResponse_.Close();
 			}
 			catch (WebException _e_)
@@ -233,7 +233,6 @@ namespace ivapiimpl
 
 			m_ViewerCmdParameters = command_line;
 
-			Process c = Process.GetCurrentProcess();
 			try
 			{
 				if ( context.ContextProcess.Start() )
@@ -374,9 +373,7 @@ namespace ivapiimpl
 			String _result_ = Webresponse2String(_webResponse_);
 
 			_webResponse_.Close();
-			StudyList _list_ = ParseStudyList( _result_ );
-
-			return _list_;
+			return ParseStudyList( _result_ );
 		}
 	
 		public void DisplayStudy( ivapi.ISessionID session , ivapi.IContextID context , ivapi.StudyIDPresentation [ ] sl, bool on_right)
@@ -410,9 +407,9 @@ namespace ivapiimpl
 
 		private string AccessionNumber2StudyId( ivapi.ISessionID session , string accession_number )
 		{
-			HttpWebResponse webRespone = WebResponse ( session, "process_command", "action=An2Id&an=" + Uri.EscapeDataString(accession_number), "POST");
-			String study_id = Webresponse2String( webRespone );
-			webRespone.Close();
+			HttpWebResponse webResponse = WebResponse ( session, "process_command", "action=An2Id&an=" + Uri.EscapeDataString(accession_number), "POST");
+			String study_id = Webresponse2String( webResponse );
+			webResponse.Close();
 			return study_id;
 		}
 
@@ -893,10 +890,9 @@ namespace ivapiimpl
             else
                 baseFolder = ProgramFilesDir();
 
-            var path1 = baseFolder + "\\Selvatia.3\\Miv";
+            var ivdir = baseFolder + "\\Selvatia.3\\Miv";
 
-            var path2 = path1 + "\\version.ini";
-            return path2;
+            return ivdir + "\\version.ini";
         }
 
         protected void FindViewerFolder ( ref string viewerFolder )

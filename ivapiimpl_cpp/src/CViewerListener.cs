@@ -88,10 +88,10 @@ namespace ivapiimpl_cpp
         {
         }
 
-        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool p)
+        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Dispose(false) posts nothing.
-            if (p)
+            if (disposing)
             {
                 CWinThread* thread = m_ListenerThread;
                 if (thread != null)
